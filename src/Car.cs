@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Car : MonoBehaviour
+{
+    public Rigidbody mainRig;
+}

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class LootDatabase : Singleton<LootDatabase>
+{
+    public class DataEntry
+    {
+        public Pickup prefab;
+        public Sprite weaponIcon;
+    }
+
+    [SerializeField]
+    private string m_ItemPath = "Items";
+
+    private Dictionary<int, DataEntry> m_Entries = new Dictionary<int, DataEntry>();
+
+    public IEnumerable<DataEntry> Entries
+    {
+        get { return m_Entries.Values; }
+    }
+
+    protected override void Awake()
+    {
+        base.Awake();
+        foreach (var prefab in PrefabLoader.LoadAllPrefabsOfType<Pickup>(m_ItemPath))
+        {
+            // The icons are blank placeholders named after their item
+            m_Entries[prefab.m_itemIndex] = new DataEntry { prefab = prefab, weaponIcon = new Sprite { name = prefab.name } };
+        }
+    }
+
+    public bool HasDataEntry(int itemIndex)
+    {
+        return m_Entries.ContainsKey(itemIndex);
+    }
+
+    public DataEntry GetDataEntry(int itemIndex)
+    {
+        return m_Entries[itemIndex];
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace TABG
+{
+    public class PlayerEffect : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TABG
+{
+    public class Taser : PlayerEffect
+    {
+    }
+}

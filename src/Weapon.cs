@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Weapon : MonoBehaviour
+{
+    public Gun gun
+    {
+        get { return GetComponent<Gun>(); }
+    }
+}
