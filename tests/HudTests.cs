@@ -21,8 +21,10 @@ public class HudTests : MatchTest
         Scene.Give(EventCode.Spectate, (byte)255);
         Assert.Equal("", Scene.Text("SpectatorTextObject"));
 
+        PickUp(0, GameScene.Pistol, Pickup.EquipSlots.WeaponSlot01);
         Scene.Give(EventCode.PlayerKilled, (byte)1, (byte)0, GameScene.Pistol);
         Engine.Step(0.02f);
+        Assert.Equal(GameScene.Famas, Local.GetComponent<Inventory>().GetEquipmentInSlot(Pickup.EquipSlots.WeaponSlot01).m_itemIndex);
         Assert.Equal("2 ALIVE", Scene.Text("PlayersAliveObject"));
         Assert.Equal("Ada", Scene.Text("PlayerName"));
         Assert.Equal("1", Scene.Text("TotalKills"));

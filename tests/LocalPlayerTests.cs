@@ -22,6 +22,7 @@ public class LocalPlayerTests : MatchTest
         Assert.Equal(new Vector3(0, 0, 1), updates[19][2]);
         Assert.Equal((byte)9, updates[19][3]);
         Assert.Equal(true, updates[19][4]);
+        Assert.True(Get<CameraMovement>(Local).ADS);
     }
 
     [Fact]
@@ -77,6 +78,8 @@ public class LocalPlayerTests : MatchTest
         var count = Sent(RequestCode.CarUpdate).Count;
         GameScene.Run(0.1f);
         Assert.Equal(count, Sent(RequestCode.CarUpdate).Count);
+        Scene.Give(EventCode.SeatChanged, (byte)0, (byte)1, (byte)SeatAction.GetOut);
+        Assert.Null(Local.GetComponent<Sitting>().seat);
     }
 
     [Fact]

@@ -50,6 +50,8 @@ public class RemotePlayerTests : MatchTest
         Scene.Give(EventCode.PlayerForce, (byte)1, (byte)0, new Vector3(0, 1000, 0), (byte)ForceMode.VelocityChange);
         Assert.Equal(1000f, Get<Hip>(Ada).GetComponent<Rigidbody>().velocity.y);
         Assert.Equal(2f, Ada.GetComponent<Standing>().forceCapTime);
+        GameScene.Run(0.5f);
+        Assert.Equal(1.5f, Ada.GetComponent<Standing>().forceCapTime, 3);
     }
 
     [Fact]

@@ -25,8 +25,7 @@ public static class Engine
             if (!mb.started && Live(mb))
             {
                 mb.started = true;
-                if (Call(mb, "Start") is IEnumerator routine)
-                    mb.StartCoroutine(routine);
+                Call(mb, "Start");
             }
         }
         Phase("FixedUpdate");
@@ -34,7 +33,7 @@ public static class Engine
         Prune();
         // A small tolerance keeps summed frame times from missing a WaitForSeconds by a rounding error.
         foreach (var co in coroutines.ToArray())
-            if (!co.done && co.frame < Time.frameCount && clock + 1e-6 >= co.resumeAt && (co.waitFor == null || co.waitFor.done))
+            if (!co.done && co.frame < Time.frameCount && clock + 1e-6 >= co.resumeAt)
                 Advance(co);
         coroutines.RemoveAll(c => c.done);
         Phase("LateUpdate");
@@ -134,11 +133,6 @@ public static class Engine
 
     internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
     {
-        if (!owner.go.activeInHierarchy)
-        {
-            Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!", owner);
-            return null;
-        }
         var co = new Coroutine { owner = owner, routine = routine };
         coroutines.Add(co);
         Advance(co);
@@ -151,7 +145,6 @@ public static class Engine
         co.done = !co.routine.MoveNext();
         var y = co.routine.Current;
         co.resumeAt = y is WaitForSeconds w ? clock + w.seconds : y is WaitForSecondsRealtime r ? clock + r.seconds : 0;
-        co.waitFor = y as Coroutine;
     }
 
     // Stops the coroutines whose owner is destroyed or no longer active in the hierarchy.

@@ -201,7 +201,6 @@ public sealed class Coroutine
     internal IEnumerator routine;
     internal int frame;
     internal double resumeAt;
-    internal Coroutine waitFor;
     internal bool done;
 }
 
