@@ -7,7 +7,6 @@ public class InputHandler : MonoBehaviour
     public bool isWalkingForward, isWalkingBackward, isStrafing, isSpringting, isCrouching, isProne;
     public bool IsGMode, DidJump, IsADS, IsHoldingFire;
     public Vector3 inputMovementDirection;
-    public ShootDirectionWrapper lastShot;
 
     private HasControl m_HasControl;
     private WeaponHandler m_WeaponHandler;
@@ -68,13 +67,13 @@ public class InputHandler : MonoBehaviour
     {
         var weapon = m_WeaponHandler.rightWeapon;
         if (!weapon || !weapon.gun)
-            return lastShot = new ShootDirectionWrapper { WeaponType = WeaponType.Melee };
+            return new ShootDirectionWrapper { WeaponType = WeaponType.Melee };
 
         var gun = weapon.gun;
         if (gun.bullets <= 0)
             return null;
         gun.bullets--;
-        return lastShot = shot ?? new ShootDirectionWrapper
+        return shot ?? new ShootDirectionWrapper
         {
             WeaponType = WeaponType.Gun,
             HasDirection = true,
