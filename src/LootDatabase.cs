@@ -25,7 +25,9 @@ public class LootDatabase : Singleton<LootDatabase>
         foreach (var prefab in PrefabLoader.LoadAllPrefabsOfType<Pickup>(m_ItemPath))
         {
             // The icons are blank placeholders named after their item
-            m_Entries[prefab.m_itemIndex] = new DataEntry { prefab = prefab, weaponIcon = new Sprite { name = prefab.name } };
+            var icon = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            icon.name = prefab.name;
+            m_Entries[prefab.m_itemIndex] = new DataEntry { prefab = prefab, weaponIcon = icon };
         }
     }
 

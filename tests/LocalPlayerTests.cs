@@ -43,6 +43,7 @@ public class LocalPlayerTests : MatchTest
         PickUp(0, GameScene.AK, Pickup.EquipSlots.WeaponSlot03);
         Input.SetKey(KeyCode.Mouse0, true);
         GameScene.Run(0.2f);
+        Local.GetComponent<WeaponHandler>().ChangeWeapon(Pickup.EquipSlots.ThrowableSlot);
         Input.SetKey(KeyCode.Mouse0, false);
         GameScene.Run(0.2f);
         var auto = Sent(RequestCode.PlayerFire).Skip(2).ToList();
@@ -69,10 +70,11 @@ public class LocalPlayerTests : MatchTest
         Scene.Give(EventCode.SeatChanged, (byte)0, (byte)0, (byte)SeatAction.GetIn);
         Input.SetKey(KeyCode.W, true);
         Input.SetKey(KeyCode.Space, true);
-        GameScene.Run(0.1f);
+        Scene.Server.Requests.Clear();
+        GameScene.Run(1f, 0.025f);
         var car = Sent(RequestCode.CarUpdate).Last();
         Assert.Equal(new object[] { new Vector3(5, 0, 5), Quaternion.identity, new Vector2(0, 1), CarDrivingState.Brakes }, car);
-        Assert.NotEmpty(Sent(RequestCode.PassangerUpdate));
+        Assert.Equal(20, Sent(RequestCode.PassangerUpdate).Count);
 
         Scene.Give(EventCode.SeatChanged, (byte)0, (byte)1, (byte)SeatAction.GetIn);
         var count = Sent(RequestCode.CarUpdate).Count;

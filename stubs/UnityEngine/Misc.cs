@@ -41,6 +41,25 @@ public class Material : Object
 
 public class Sprite : Object
 {
+    private Sprite()
+    {
+    }
+
+    public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite();
+}
+
+public class Texture2D : Object
+{
+    public Texture2D(int width, int height)
+    {
+    }
+}
+
+public struct Rect
+{
+    public Rect(float x, float y, float width, float height)
+    {
+    }
 }
 
 public class SkinnedMeshRenderer : Component

@@ -62,6 +62,7 @@ namespace Landfall.Network
         private bool m_IsCurrentlyFullAuto;
 
         private int m_AmmoWhenStartedFullAuto;
+        private Gun m_FullAutoGun;
         [SerializeField]
         private int m_chunkX;
         [SerializeField]
@@ -497,6 +498,8 @@ namespace Landfall.Network
 
                 m_NetworkManager.SendPassangerUpdate(rot);
                 HandleShooting();
+
+                ResetCounter();
             }
             else
             {
@@ -587,6 +590,7 @@ namespace Landfall.Network
                             m_NetworkManager.SendPlayerFireUpdate(FiringMode.FullAutoStart, null);
                             m_IsCurrentlyFullAuto = true;
                             m_AmmoWhenStartedFullAuto = m_Weaponhandler.rightWeapon.gun.bullets + 1;
+                            m_FullAutoGun = gun;
                         }
                     }
                 }
@@ -600,7 +604,7 @@ namespace Landfall.Network
                 var shouldStopShooting = !m_InputHandler.IsHoldingFire;
                 if (shouldStopShooting)
                 {
-                    var ammo = m_Weaponhandler.rightWeapon.gun.bullets;
+                    var ammo = m_FullAutoGun.bullets;
                     var difference = m_AmmoWhenStartedFullAuto - ammo;
 
                     var bytes = BitConverter.GetBytes(difference);
