@@ -82,7 +82,7 @@ namespace Landfall.Network
         // Use this for initialization
         void Awake()
         {
-            m_SendRate = 1.0f / (float)MSG_PER_SECOND;
+            m_SendRate = 1.0f / MSG_PER_SECOND;
             InitReferences();
             InitListeners();
         }
@@ -487,9 +487,9 @@ namespace Landfall.Network
                     var drivingByte = CarDrivingState.None;
 
                     if (inputSpace)
-                        drivingByte = (CarDrivingState) (byte) (drivingByte | CarDrivingState.Brakes);
+                        drivingByte |= CarDrivingState.Brakes;
                     if (inputH)
-                        drivingByte = (CarDrivingState) (byte) (drivingByte | CarDrivingState.Handbrake);
+                        drivingByte |= CarDrivingState.Handbrake;
 
                     m_NetworkManager.SendCarUpdate(carPosition, carRotation, inputDirection, drivingByte);
                 }
@@ -573,7 +573,7 @@ namespace Landfall.Network
                         var mode = FiringMode.Semi;
                         if (shot.HasDirection)
                         {
-                            mode = (FiringMode)(byte)(mode | FiringMode.ShootWithDirection);
+                            mode |= FiringMode.ShootWithDirection;
                         }
                         
                         m_NetworkManager.SendPlayerFireUpdate(mode, bytes);
@@ -644,9 +644,9 @@ namespace Landfall.Network
                 Player.localPlayer.m_inventory.GetEquipmentInSlot(Pickup.EquipSlots.WeaponSlot02);
             var thirdPickup = Player.localPlayer.m_inventory.GetEquipmentInSlot(Pickup.EquipSlots.WeaponSlot03);
 
-            firsti = primaryPickup == null ? -1 : (int)primaryPickup.m_itemIndex;
-            secondi = secondaryPickup == null ? -1 : (int)secondaryPickup.m_itemIndex;
-            thirdi = thirdPickup == null ? -1 : (int)thirdPickup.m_itemIndex;
+            firsti = primaryPickup == null ? -1 : primaryPickup.m_itemIndex;
+            secondi = secondaryPickup == null ? -1 : secondaryPickup.m_itemIndex;
+            thirdi = thirdPickup == null ? -1 : thirdPickup.m_itemIndex;
 
 
             byte slotFlag = (byte)equipSlot;
@@ -1112,13 +1112,13 @@ namespace Landfall.Network
         public void UpdatePlayerState()
         {
             
-            var downed = (byte)(m_Player.PlayerState & PlayerState.Downed) == (byte)PlayerState.Downed;
+            var downed = (m_Player.PlayerState & PlayerState.Downed) == PlayerState.Downed;
             if (downed)
             {
                  var gains = GetComponent<Gains>();
                  gains.GetRipt();
             }
-            var transcend = (byte)(m_Player.PlayerState & PlayerState.Transcendent) == (byte)PlayerState.Transcendent;
+            var transcend = (m_Player.PlayerState & PlayerState.Transcendent) == PlayerState.Transcendent;
             if (transcend)
             {
                 m_InteractionHandler.hasTranscended = true;
