@@ -520,7 +520,7 @@ namespace Landfall.Network
                 if (m_InputHandler.isProne)
                     movementByte = movementByte.SetBit(5);
                 if (m_InputHandler.IsGMode)
-                    movementByte = movementByte.SetBit(6);
+                    movementByte = movementByte.SetBit(IS_G_MODE_BIT);
                 if (m_InputHandler.DidJump)
                     movementByte = movementByte.SetBit(7);
 
