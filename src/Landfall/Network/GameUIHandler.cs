@@ -472,7 +472,7 @@ namespace Landfall.Network {
 
             if (EquipmentInSlot)
             {
-                GameObject GO = (GameObject)Instantiate(m_UIWeapon, m_Weapons.transform);
+                GameObject GO = Instantiate(m_UIWeapon, m_Weapons.transform);
                 UIWeapon uiWeapon = GO.GetComponent<UIWeapon>();
 
                 uiWeapon.Setup(LootDatabase.Instance.GetDataEntry(EquipmentInSlot.m_itemIndex).weaponIcon, boldText);
