@@ -235,7 +235,7 @@ namespace Landfall.Network {
 
         private void UpdateKillsForTeams()
         {
-            TeamWrapper m_team = m_ServerHandler.GetLocalTeam();
+            TeamWrapper localTeam = m_ServerHandler.GetLocalTeam();
             TeamStandings standings = m_ServerHandler.GetTeamStandings();
 
             m_PlayersAliveText.text = string.Empty;
@@ -243,7 +243,7 @@ namespace Landfall.Network {
 
             int localTeamPlacement;
 
-            List<TeamWrapper> list = standings.GetTopTeams(3, m_team.TeamIndex, out localTeamPlacement);
+            List<TeamWrapper> list = standings.GetTopTeams(3, localTeam.TeamIndex, out localTeamPlacement);
 
             int count = 1;
             foreach(TeamWrapper wrap in list)
@@ -264,22 +264,22 @@ namespace Landfall.Network {
             // Outside the top teams add the player's team
             if(localTeamPlacement >= count)
             {
-                string info = $"#{localTeamPlacement} : {m_team.Kills} Kills";
+                string info = $"#{localTeamPlacement} : {localTeam.Kills} Kills";
                 m_PlayersAliveText.text += $"<color=#FF7474C8> {info} </color>";
             }
         }
 
         private void OnTeamScoresChanged()
         {
-            TeamWrapper m_team = m_ServerHandler.GetLocalTeam();
+            TeamWrapper localTeam = m_ServerHandler.GetLocalTeam();
             UpdateKillsForTeams();
             
-            if(m_team.LivesLeft == int.MaxValue)
+            if(localTeam.LivesLeft == int.MaxValue)
             {
                 return;
             }
 
-            m_LivesLeftText.text = $"Lives Left: {m_team.LivesLeft}";
+            m_LivesLeftText.text = $"Lives Left: {localTeam.LivesLeft}";
         }
 
         private void OnKill(string playerText, int totalKills)
